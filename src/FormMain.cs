@@ -50,7 +50,7 @@ namespace Ralnetra.Diffex.Gui
                 if (this.xlsApp == null)
                 {
                     // The raw COM object is kept next to the wrapper.
-                    Type type = Type.GetTypeFromProgID("Excel.Application");
+                    Type type = Program.GetTypeFromProgID("Excel.Application");
                     xlsAppRealInstance = Activator.CreateInstance(type);
                     this.xlsApp = (Excel.Application)ComWrapper.Wrap(xlsAppRealInstance, typeof(Excel.Application));
                 }
@@ -246,7 +246,7 @@ namespace Ralnetra.Diffex.Gui
         {
             Application.Idle -= Application_Idle_ForInit;
 
-            Type type = Type.GetTypeFromProgID("Excel.Application");
+            Type type = Program.GetTypeFromProgID("Excel.Application");
             if (type == null)
             {
                 Program.ShowErrorMessage(Properties.Resources.ExcelIsNotInstalled);
@@ -376,7 +376,7 @@ namespace Ralnetra.Diffex.Gui
                                             this.toolStripProgressBar.Value = 66;
                                             this.toolStripProgressBar.ProgressBar.Refresh();
                                             WorkSheetData newWorkSheetData = new WorkSheetData(destSheet.Worksheet, destSheet.Index, ignoreColumns);
-                                            newWorkSheetDataList.Add(srcSheet.Index, newWorkSheetData);
+                                            newWorkSheetDataList.Add(destSheet.Index, newWorkSheetData);
                                             this.toolStripProgressBar.Visible = false;
                                             DiffInfomation[] dis = compareSheets(oldWorkSheetData, newWorkSheetData, ignoreColumns);
                                             // A null result stops the whole run and no results are
