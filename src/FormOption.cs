@@ -66,8 +66,8 @@ namespace Ralnetra.Diffex.Gui
             label.Text = text;
             label.AutoSize = true;
             label.Location = new Point(12, this.nextTop + 3);
-            control.Location = new Point(160, this.nextTop);
-            control.Width = 228;
+            control.Location = new Point(170, this.nextTop);
+            control.Width = 218;
             control.DataBindings.Add(new Binding(property, Properties.Settings.Default, setting, true, DataSourceUpdateMode.OnPropertyChanged));
             this.Controls.Add(label);
             this.Controls.Add(control);

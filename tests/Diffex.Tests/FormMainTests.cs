@@ -90,6 +90,7 @@ namespace Ralnetra.Diffex.Tests
             this.Start();
             this.SetInOption("checkBoxFillDiffIndicator", false);
             Assert.False(Settings.Default.FillDiffIndicator);
+            Assert.False(((ToolStripButton)this.Item("toolStrip1", "toolStripButtonFill")).Checked);
             Assert.False(new Settings().FillDiffIndicator);
             this.SetInOption("checkBoxFillDiffIndicator", true);
             Assert.True(new Settings().FillDiffIndicator);
