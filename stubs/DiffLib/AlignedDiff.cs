@@ -90,7 +90,7 @@ namespace DiffLib
             this.alignmentFilter = alignmentFilter;
 
             // Elements become int ids so that the LCS table compares ints only.
-            Dictionary<T, int> idTable = new Dictionary<T, int>(equalityComparer ?? EqualityComparer<T>.Default);
+            Dictionary<T, int> idTable = new Dictionary<T, int>(equalityComparer);
             int[] a = toIds(this.list1, idTable);
             int[] b = toIds(this.list2, idTable);
             int n1 = a.Length;
@@ -200,9 +200,9 @@ namespace DiffLib
                     best[i, j] = Math.Max(best[i + 1, j], best[i, j + 1]);
                     T e1 = this.list1[start1 + i];
                     T e2 = this.list2[start2 + j];
-                    if (this.alignmentFilter == null || this.alignmentFilter.CanAlign(e1, e2))
+                    if (this.alignmentFilter.CanAlign(e1, e2))
                     {
-                        double score = best[i + 1, j + 1] + (this.similarityComparer == null ? 0.0 : this.similarityComparer.Compare(e1, e2));
+                        double score = best[i + 1, j + 1] + this.similarityComparer.Compare(e1, e2);
                         if (score >= best[i, j])
                         {
                             best[i, j] = score;

@@ -16,6 +16,19 @@ namespace Ralnetra.Diffex.Tests
 
     public class CompareTests : Ui
     {
+        /// <summary>
+        /// The list for the Fruits sheets: two rows a difference, old side then new side.
+        /// </summary>
+        private static readonly string[][] FruitsDiff =
+        {
+            new[] { "0", "Modify", "Fruits", "2", "100" },
+            new[] { "", "", "", "2", "120" },
+            new[] { "1", "Delete", "Fruits", "3", "2, banana, 80" },
+            new[] { "", "", "", "", "" },
+            new[] { "2", "Add", "Fruits", "", "" },
+            new[] { "", "", "", "4", "4, date, 500" },
+        };
+
         private string[][] Rows()
         {
             return this.List.Items.Cast<ListViewItem>().Select(item => item.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text).ToArray()).ToArray();
@@ -32,15 +45,7 @@ namespace Ralnetra.Diffex.Tests
             this.Start(Data("old.xlsx"), Data("new.xlsx"));
             this.ActivateNewSheet(3);
             this.Click("buttonGoCurrent");
-            Assert.Equal(new[]
-            {
-                new[] { "0", "Modify", "Fruits", "2", "100" },
-                new[] { "", "", "", "2", "120" },
-                new[] { "1", "Delete", "Fruits", "3", "2, banana, 80" },
-                new[] { "", "", "", "", "" },
-                new[] { "2", "Add", "Fruits", "", "" },
-                new[] { "", "", "", "4", "4, date, 500" },
-            }, this.Rows());
+            Assert.Equal(FruitsDiff, this.Rows());
             Assert.Equal(new[] { Color.LightYellow, Color.LightYellow, Color.LightSalmon, Color.LightSalmon, Color.LightGreen, Color.LightGreen },
                          this.List.Items.Cast<ListViewItem>().Select(item => item.BackColor));
 
@@ -56,17 +61,7 @@ namespace Ralnetra.Diffex.Tests
         {
             this.Start(Data("old.xlsx"), Data("new.xlsx"));
             Assert.Empty(Dialogs(() => this.Click("buttonGo")));
-            Assert.Equal(new[]
-            {
-                new[] { "0", "Modify", "Fruits", "2", "100" },
-                new[] { "", "", "", "2", "120" },
-                new[] { "1", "Delete", "Fruits", "3", "2, banana, 80" },
-                new[] { "", "", "", "", "" },
-                new[] { "2", "Add", "Fruits", "", "" },
-                new[] { "", "", "", "4", "4, date, 500" },
-                new[] { "3", "Modify", "Notes", "3", "2" },
-                new[] { "", "", "", "3", "3" },
-            }, this.Rows());
+            Assert.Equal(FruitsDiff.Concat(new[] { new[] { "3", "Modify", "Notes", "3", "2" }, new[] { "", "", "", "3", "3" } }), this.Rows());
         }
 
         [Theory]

@@ -81,6 +81,7 @@ namespace Ralnetra.Diffex.Tests
             this.Click("buttonGoCurrent");
             Assert.Equal(4, this.List.Items.Count);
 
+            Settings.Default.FillDiffIndicator = true;
             this.ExcelLog.GetStringBuilder().Clear();
             this.List.Items[1].Selected = true;
             Application.RaiseIdle(EventArgs.Empty);
@@ -89,6 +90,7 @@ namespace Ralnetra.Diffex.Tests
             Assert.Contains("added on long-old of long-old.csv at left 95, top 359, width 50, height 17", log);
             Assert.Contains("added on long-new of long-new.csv at left 95, top 359, width 50, height 17", log);
             Assert.Contains("line colour 51", log);
+            Assert.Contains("fill colour 51", log);
             Assert.Equal(new[] { 15, 15 }, Enumerable.Range(1, 2).Select(i => this.Excel.Windows[i].ScrollRow));
 
             this.ExcelLog.GetStringBuilder().Clear();
