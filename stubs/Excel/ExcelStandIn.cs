@@ -44,7 +44,7 @@ namespace ExcelStandIn
         {
             ExcelRange range = (ExcelRange)Reference;
             range.Sheet.Activate();
-            if (Flag(Scroll, false))
+            if (Flag(Scroll))
             {
                 range.Sheet.Workbook.Window.ScrollTo(range.Row, range.Column);
             }
@@ -76,10 +76,10 @@ namespace ExcelStandIn
             return list[Convert.ToInt32(index) - 1];
         }
 
-        /// <summary>An optional flag: Type.Missing or null gives the fallback.</summary>
-        internal static bool Flag(object value, bool fallback)
+        /// <summary>An optional flag: Type.Missing or null counts as false.</summary>
+        internal static bool Flag(object value)
         {
-            return value is IConvertible ? Convert.ToBoolean(value) : fallback;
+            return value is IConvertible && Convert.ToBoolean(value);
         }
 
         /// <summary>Names an enum value without its prefix, e.g. xlArrangeStyleVertical as "vertical".</summary>
@@ -119,7 +119,7 @@ namespace ExcelStandIn
             this.workbooks.Add(workbook);
             this.windows.Add(workbook.Window);
             string sheets = workbook.Count == 1 ? "1 sheet" : Invariant($"{workbook.Count} sheets");
-            ExcelApplication.Log("opened " + workbook.Name + " (" + sheets + (ExcelApplication.Flag(ReadOnly, false) ? ", read-only)" : ")"));
+            ExcelApplication.Log("opened " + workbook.Name + " (" + sheets + (ExcelApplication.Flag(ReadOnly) ? ", read-only)" : ")"));
             this.Active = workbook.Window;
             return workbook;
         }
