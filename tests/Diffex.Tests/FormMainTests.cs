@@ -49,6 +49,8 @@ namespace Ralnetra.Diffex.Tests
             foreach (string box in new[] { "Old", "New" })
             {
                 string file = Data(box.ToLowerInvariant() + ".xlsx");
+                // Mono's dialog otherwise starts in the folder it used last, which may be gone.
+                dialog.InitialDirectory = Path.GetDirectoryName(file);
                 Dialogs(() => this.Click("buttonRef" + box), form =>
                 {
                     ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", Hidden).GetValue(dialog)).Text = file;
