@@ -1,7 +1,8 @@
 namespace Ralnetra.Diffex.Excel
 {
     /// <summary>
-    /// One sheet row: Values[0] is column A, up to the last non-empty cell; empty cells are null.
+    /// One sheet row: Values[0] is column A, up to the last non-empty cell that is not ignored;
+    /// empty cells are null.
     /// </summary>
     public class ColumnValues
     {

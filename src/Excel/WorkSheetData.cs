@@ -18,7 +18,8 @@ namespace Ralnetra.Diffex.Excel
         private readonly ColumnsData ignoreColumns;
 
         /// <summary>
-        /// rows[r - 1] holds sheet row r from column A, trimmed after its last non-empty cell.
+        /// rows[r - 1] holds sheet row r from column A, trimmed after its last non-empty cell that is
+        /// not ignored, so a value only in an ignored column does not make a row longer.
         /// </summary>
         private readonly object[][] rows;
 
@@ -46,7 +47,7 @@ namespace Ralnetra.Diffex.Excel
             for (int r = 0; r < rowCount; r++)
             {
                 int last = columnCount - 1;
-                while (last >= 0 && cells[rowBase + r, columnBase + last] == null)
+                while (last >= 0 && (cells[rowBase + r, columnBase + last] == null || (ignoreColumns != null && ignoreColumns.Contains(firstColumn + last))))
                 {
                     last--;
                 }
@@ -83,7 +84,7 @@ namespace Ralnetra.Diffex.Excel
         }
 
         /// <summary>
-        /// The last row holding a non-empty cell; 0 for an empty sheet.
+        /// The last row holding a non-empty cell that is not ignored; 0 for an empty sheet.
         /// </summary>
         public int DataEndRowNumber
         {

@@ -77,6 +77,15 @@ namespace Ralnetra.Diffex.Tests
         }
 
         [Fact]
+        public void AValueOnlyInAnIgnoredLastColumnIsNoDifference()
+        {
+            this.Start(Csv("old.csv", "id,name\n1,apple\n"), Csv("new.csv", "id,name,note\n1,apple,checked\n,,later\n"));
+            this.Find<TextBox>("textBoxIgnoreColumns").Text = "C";
+            Assert.Empty(Dialogs(() => this.Click("buttonGoCurrent")));
+            Assert.Empty(this.List.Items);
+        }
+
+        [Fact]
         public void CompareBeforeLoadingIsRefused()
         {
             this.Start();
@@ -99,11 +108,16 @@ namespace Ralnetra.Diffex.Tests
             return new ColumnValues(number, values, skip);
         }
 
+        private static string Csv(string name, string text)
+        {
+            string path = Path.Combine(Path.GetTempPath(), name);
+            File.WriteAllText(path, text);
+            return path;
+        }
+
         private static WorkSheetData Sheet(string csv)
         {
-            string path = Path.Combine(Path.GetTempPath(), "sheet.csv");
-            File.WriteAllText(path, csv);
-            Excel.Workbook workbook = new ExcelApplication().Workbooks.Open(path);
+            Excel.Workbook workbook = new ExcelApplication().Workbooks.Open(Csv("sheet.csv", csv));
             return new WorkSheetData((Excel.Worksheet)workbook.Sheets[1], 1, null);
         }
 
