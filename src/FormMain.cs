@@ -564,13 +564,13 @@ namespace Ralnetra.Diffex.Gui
             {
                 count1++;
                 // The bar follows whichever sheet has been read further, capped at 100%.
-                toolStripProgressBar.Value = (int)(100f * (float)Math.Min(endRowNum, Math.Max(count1, count2)) / (float)endRowNum);
+                toolStripProgressBar.Value = (int)(100f * Math.Min(endRowNum, Math.Max(count1, count2)) / endRowNum);
                 toolStripProgressBar.ProgressBar.Refresh();
             };
             EventHandler newCurrentMoved = delegate
             {
                 count2++;
-                toolStripProgressBar.Value = (int)(100f * (float)Math.Min(endRowNum, Math.Max(count1, count2)) / (float)endRowNum);
+                toolStripProgressBar.Value = (int)(100f * Math.Min(endRowNum, Math.Max(count1, count2)) / endRowNum);
                 toolStripProgressBar.ProgressBar.Refresh();
             };
             try
@@ -603,7 +603,7 @@ namespace Ralnetra.Diffex.Gui
                 foreach (AlignedDiffChange<ColumnValues> change in diff)
                 {
                     // During the walk over the changes the bar follows whichever side lags behind.
-                    toolStripProgressBar.Value = (int)(100f * (float)Math.Min(endRowNum, Math.Min(oldRowNumber, newRowNumber)) / (float)endRowNum);
+                    toolStripProgressBar.Value = (int)(100f * Math.Min(endRowNum, Math.Min(oldRowNumber, newRowNumber)) / endRowNum);
                     toolStripProgressBar.ProgressBar.Refresh();
                     switch (change.Change)
                     {
@@ -701,9 +701,9 @@ namespace Ralnetra.Diffex.Gui
             {
                 if (column < 1)
                 {
-                    Excel.Range celll1 = (Excel.Range)sheet.Cells[row, 1];
+                    Excel.Range cell1 = (Excel.Range)sheet.Cells[row, 1];
                     Excel.Range cell2 = (Excel.Range)sheet.Cells[row, 256];
-                    shape = sheet.Shapes.AddShape(Microsoft.Office.Core.MsoAutoShapeType.msoShapeRectangle, (float)celll1.Left, (float)(celll1.Top - celll1.Height / 4), (float)(cell2.Left + cell2.Width), (float)celll1.Height / 4 * 2);
+                    shape = sheet.Shapes.AddShape(Microsoft.Office.Core.MsoAutoShapeType.msoShapeRectangle, (float)cell1.Left, (float)(cell1.Top - cell1.Height / 4), (float)(cell2.Left + cell2.Width), (float)cell1.Height / 4 * 2);
                 }
                 else
                 {
@@ -1008,7 +1008,7 @@ namespace Ralnetra.Diffex.Gui
                         DiffInfomation diff = (DiffInfomation)item.Tag;
                         // Both rows of a pair carry the same DiffInfomation, so a reference check
                         // skips drawing the same difference twice in a row.
-                        if ((object)selectedDiff != diff)
+                        if (selectedDiff != diff)
                         {
                             selectedDiff = diff;
 
@@ -1102,7 +1102,7 @@ namespace Ralnetra.Diffex.Gui
                     foreach (ListViewItem item in this.listViewDiff.SelectedItems)
                     {
                         DiffInfomation diff = (DiffInfomation)item.Tag;
-                        if ((object)selectedDiff != diff)
+                        if (selectedDiff != diff)
                         {
                             selectedDiff = diff;
                             Excel.Worksheet newSheet = diff.NewWorkSheetData.WorkSheet;
